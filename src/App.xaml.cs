@@ -127,6 +127,7 @@ namespace quaravel.IntegratedMarketing.Startup
             if (!BoxHelper.BoxDataExecute.getOemInfo())
             {
                 MessageBox.Show(BoxHelper.BoxDataExecute.boxData.sErrorState);
+                Shutdown();
                 return;
             }
 
@@ -151,6 +152,7 @@ namespace quaravel.IntegratedMarketing.Startup
 
 
                 // 登录窗口
+                this.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 if (new LoginWindow().ShowDialog().Value)
                 {
                     InitService();
@@ -376,10 +378,13 @@ namespace quaravel.IntegratedMarketing.Startup
         private void InitService()
         {
             PathService.InitService(AppDomain.CurrentDomain.BaseDirectory, BoxHelper.BoxDataExecute.boxData.sUserName);
+            LoginService.LoginOut += LoginService_LoginOut;
+            LoginService.Start();
         }
 
         private void EndService()
         {
+            LoginService.Stop();
         }
     }
 }

@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
 using BoxHelper;
 using quaravel.IntegratedMarketing.Core;
+using quaravel.IntegratedMarketing.Core.Service;
 using Xunit;
 
 namespace Tests
@@ -39,6 +43,44 @@ namespace Tests
 
             BoxDataExecute.ReadInfo();
             Assert.Equal("用户甲", BoxDataExecute.boxData.sUserName);
+        }
+
+        [Fact]
+        public void RefusedPollLogsOutOnceAsSimulOut()
+        {
+            ConcurrentQueue<EnumerationOutCauses> causes = new ConcurrentQueue<EnumerationOutCauses>();
+            Action<EnumerationOutCauses> handler = cause => causes.Enqueue(cause);
+            LoginService.LoginOut += handler;
+            try
+            {
+                LoginService.Start(20);
+                SpinWait.SpinUntil(() => !causes.IsEmpty, 5000);
+                Thread.Sleep(200);
+                Assert.Equal(new[] { EnumerationOutCauses.SimulOut }, causes.ToArray());
+            }
+            finally
+            {
+                LoginService.LoginOut -= handler;
+            }
+        }
+
+        [Fact]
+        public void StoppedBeforeItsFirstPollRaisesNothing()
+        {
+            int raised = 0;
+            Action<EnumerationOutCauses> handler = cause => raised++;
+            LoginService.LoginOut += handler;
+            try
+            {
+                LoginService.Start(100);
+                LoginService.Stop();
+                Thread.Sleep(300);
+                Assert.Equal(0, raised);
+            }
+            finally
+            {
+                LoginService.LoginOut -= handler;
+            }
         }
     }
 }

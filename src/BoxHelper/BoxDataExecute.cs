@@ -22,6 +22,9 @@ namespace BoxHelper
     /// </summary>
     public static class BoxDataExecute
     {
+        // 授权箱的状态：用户的使用时间已到
+        public const int END_TIME = 2;
+
         public static BoxData boxData = new BoxData();
 
         // 上次登录的用户名，保存在程序旁的文本文件中
@@ -66,6 +69,15 @@ namespace BoxHelper
             }
             boxData.sUserName = userName;
             return true;
+        }
+
+        /// <summary>
+        /// 向授权箱查询登录用户，返回授权箱的状态（0 为在线）
+        /// </summary>
+        public static int checkUser()
+        {
+            string answer;
+            return Request("user", boxData.sUserName, out answer);
         }
 
         public static void ReadInfo()
