@@ -18,7 +18,7 @@ namespace quaravel.IntegratedMarketing.Core.Service
             timer = new Timer(Poll, null, period, period);
         }
 
-        // 停止轮询，返回轮询是否还在进行
+        // 停止轮询，返回此前是否在轮询
         public static bool Stop()
         {
             Timer current = Interlocked.Exchange(ref timer, null);
