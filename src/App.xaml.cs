@@ -51,7 +51,9 @@ namespace quaravel.IntegratedMarketing.Startup
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine(ex.Message);
+                    //复制失败就无法重新启动，提示后结束程序
+                    MsgBox.Show(MsgBoxType.Error, null, "无法复制启动程序，程序停止运行：\n" + ex.Message);
+                    Environment.Exit(0);
                 }
                 try
                 {
