@@ -20,7 +20,7 @@ namespace quaravel.IntegratedMarketing.Startup
     /// </summary>
     public partial class App : Application
     {
-        Window MainWindow = null;
+        Window mainWindow = null;
 
         void Application_Startup(object sender, StartupEventArgs e)
         {
@@ -159,8 +159,8 @@ namespace quaravel.IntegratedMarketing.Startup
                 {
                     InitService();
                     // 创建主窗口并显示
-                    this.MainWindow = new MainWindow();
-                    this.MainWindow.ShowDialog();
+                    this.mainWindow = new MainWindow();
+                    this.mainWindow.ShowDialog();
                 }
             }
             catch (Exception ex)
@@ -210,19 +210,19 @@ namespace quaravel.IntegratedMarketing.Startup
             EndService();
 
             // 关闭主窗体
-            if (this.MainWindow != null)
+            if (this.mainWindow != null)
             {
-                this.MainWindow.Close();
+                this.mainWindow.Close();
             }
             switch (OutCode)
             {
                 case EnumerationOutCauses.EndTime:
                     // 提示时间到
-                    MsgBox.Show(MsgBoxType.Warning, this.MainWindow, "您的使用时间已到，请联系客服续费。");
+                    MsgBox.Show(MsgBoxType.Warning, this.mainWindow, "您的使用时间已到，请联系客服续费。");
                     break;
                 case EnumerationOutCauses.SimulOut:
                     // 提示强制下线
-                    MsgBox.Show(MsgBoxType.Error, this.MainWindow, "您的登录密码可能被修改或不正确，您被迫下线！请重新登录软件，如还有问题请联系客服！");
+                    MsgBox.Show(MsgBoxType.Error, this.mainWindow, "您的登录密码可能被修改或不正确，您被迫下线！请重新登录软件，如还有问题请联系客服！");
                     break;
             }
 
